@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.OracleClient;
 using System.Windows;
-using ReflectionStudio.Core.Collections;
 using ReflectionStudio.Components.UserControls;
-using ReflectionStudio.Core.DataGridHelpers;
-using ReflectionStudio.Core.Entities;
+using WebDataDIServBL;
 using ReflectionStudio.Core.Events;
 
 namespace WPFExcelReport

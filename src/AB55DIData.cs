@@ -507,6 +507,8 @@ namespace WPFExcelReport
                     if (dsResult.Tables.Count > 0)
                     {
                         dsResult.Tables[0].TableName = strTableName;
+                        // The report fills SPPART for every row; this query has none, so it is added empty.
+                        dsResult.Tables[strTableName].Columns.Add("SPPART", typeof(string));
                         byte[] bytes;
                         string utfString;
                         foreach (DataRow dr in dsResult.Tables[strTableName].Rows)

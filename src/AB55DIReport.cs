@@ -22,7 +22,7 @@ namespace WPFExcelReport
         public OracleConnection OracleDB;
         public OracleCommand orlReadCommand = new OracleCommand();
 
-        public ObvezoReptServBLClient proxy;
+        public IntexReptServBLClient proxy;
 
         private Dictionary<string,object> dicParamater;
         public DataSet dsResult;
