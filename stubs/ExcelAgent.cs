@@ -37,8 +37,9 @@ namespace ExcelAgents
         {
             this.file = file;
             sheet = workbook.CloneSheet(workbook.GetSheetIndex(titleSheet));
-            workbook.SetSheetName(workbook.GetSheetIndex(sheet), newSheet);
-            workbook.SetActiveSheet(workbook.GetSheetIndex(sheet));
+            int index = workbook.GetSheetIndex(sheet);
+            workbook.SetSheetName(index, newSheet);
+            workbook.SetActiveSheet(index);
         }
 
         /// <summary>Writes the value, as text, into the new sheet's cell that the name points to.</summary>
