@@ -49,7 +49,7 @@ namespace WPFExcelReport.Tests
         }
 
         [Fact]
-        public void Job1_ListsOpenWeavingOrdersWithTheirSupplier()
+        public void ListsOpenWeavingOrdersWithTheirSupplier()
         {
             var orders = ListOrders().Rows.Cast<DataRow>()
                 .Select(r => string.Join("|", r["ABPAUFKRS"], r["ABPAUFLFD"], r["WEI"], r["QUANTITY"], r["QTY"], r["LSNAME1"]))
@@ -58,7 +58,7 @@ namespace WPFExcelReport.Tests
         }
 
         [Fact]
-        public void Job2_SelectedOrderShowsWeftYarnsAndComment()
+        public void SelectedOrderShowsWeftYarnsAndComment()
         {
             DataRow dwABPOS = Order("000042");
             DataSet setUI = new DataSet();
@@ -75,7 +75,7 @@ namespace WPFExcelReport.Tests
         }
 
         [Fact]
-        public void Job3_PrintWritesTheSelectedOrdersReport()
+        public void PrintWritesTheSelectedOrdersReport()
         {
             DataSet dsExport = m_Data.BuildAB55DIData(new DataSet(), Order("000042"));
             var dicParamater = Orders.Parameters("HLT", "W1", "000042", "001");
@@ -133,7 +133,7 @@ namespace WPFExcelReport.Tests
         }
 
         [Fact]
-        public void Job4_ProductionOrderReportFromTypedKeys()
+        public void ProductionOrderReportFromTypedKeys()
         {
             ISheet sheet = TypedKeysReport("42", "1", false);
             // One row per yarn of the weaving order that warp order V1-42-1 belongs to; REQQTY is the
@@ -148,7 +148,7 @@ namespace WPFExcelReport.Tests
         }
 
         [Fact]
-        public void Job5_SampleOrderReportFromTypedKeys()
+        public void SampleOrderReportFromTypedKeys()
         {
             // Warp order V1-43-1 serves two weaving orders; WARPQTY is each one's QTY.
             ISheet sheet = TypedKeysReport("43", "1", true);
