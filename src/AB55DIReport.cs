@@ -28,9 +28,9 @@ namespace WPFExcelReport
         public DataSet dsResult;
         public DataSet setUI = new DataSet();
 
-        string ABPAUFFKRS;
-        string ABPAUFFLFD;
-        string ABPAUFFPOS;
+        string ABPAUFKRS;
+        string ABPAUFLFD;
+        string ABPAUFPOS;
         string DocType;
         string strCompany;
         string strExcelFile;
@@ -49,9 +49,9 @@ namespace WPFExcelReport
         public AB55DIReport(Dictionary<string,object> dicParamater)
         : base(dicParamater) {
 
-            ABPAUFFKRS = dicParamater["ABPAUFKRS"].ToString().Trim();
-            ABPAUFFLFD = dicParamater["ABPAUFLFD"].ToString().Trim();
-            ABPAUFFPOS = dicParamater["ABPAUFPOS"].ToString().Trim();
+            ABPAUFKRS = dicParamater["ABPAUFKRS"].ToString().Trim();
+            ABPAUFLFD = dicParamater["ABPAUFLFD"].ToString().Trim();
+            ABPAUFPOS = dicParamater["ABPAUFPOS"].ToString().Trim();
 
             DocType = dicParamater["DocType"].ToString().Trim();
             strCompany = dicParamater["Company"].ToString().Trim();
@@ -194,9 +194,9 @@ namespace WPFExcelReport
                     // The output name joins the three order keys with no separator, so it is
                     // unique per order position only while the key parts keep fixed widths. The
                     // sheet name below uses underscores between the parts.
-                    strFileName = @"C:\obvezo.w\Report\" + ABPAUFFKRS + ABPAUFFLFD + ABPAUFFPOS + @".xls";
+                    strFileName = @"C:\obvezo.w\Report\" + ABPAUFKRS + ABPAUFLFD + ABPAUFPOS + @".xls";
 
-                    Sheetnew = ABPAUFFKRS + "_" + ABPAUFFLFD + "_" + ABPAUFFPOS;
+                    Sheetnew = ABPAUFKRS + "_" + ABPAUFLFD + "_" + ABPAUFPOS;
 
                     exAgent.CreateNewSheet(strFileName, TitleName, Sheetnew, "", "");
                     //PrintDateValue
@@ -265,9 +265,9 @@ namespace WPFExcelReport
                     exAgent.strExcelFile = strExcelFile;
                     bool IsNewFile = false;
 
-                    strFileName = @"C:\obvezo.w\Report\" + ABPAUFFKRS + ABPAUFFLFD + ABPAUFFPOS + @"相关织造配纬单.xls";
+                    strFileName = @"C:\obvezo.w\Report\" + ABPAUFKRS + ABPAUFLFD + ABPAUFPOS + @"相关织造配纬单.xls";
 
-                    Sheetnew = ABPAUFFKRS + "_" + ABPAUFFLFD + "_" + ABPAUFFPOS;
+                    Sheetnew = ABPAUFKRS + "_" + ABPAUFLFD + "_" + ABPAUFPOS;
 
                     exAgent.CreateNewSheet(strFileName, TitleName, Sheetnew, "", "");
                     //PrintDateValue
@@ -331,9 +331,9 @@ namespace WPFExcelReport
                     exAgent.strExcelFile = strExcelFile;
                     bool IsNewFile = false;
 
-                    strFileName = @"C:\obvezo.w\Report\" + ABPAUFFKRS + ABPAUFFLFD + ABPAUFFPOS + @"织造试纬单.xls";
+                    strFileName = @"C:\obvezo.w\Report\" + ABPAUFKRS + ABPAUFLFD + ABPAUFPOS + @"织造试纬单.xls";
 
-                    Sheetnew = ABPAUFFKRS + "_" + ABPAUFFLFD + "_" + ABPAUFFPOS;
+                    Sheetnew = ABPAUFKRS + "_" + ABPAUFLFD + "_" + ABPAUFPOS;
 
                     exAgent.CreateNewSheet(strFileName, TitleName, Sheetnew, "", "");
                     //PrintDateValue
