@@ -530,9 +530,9 @@ namespace WPFExcelReport
                         DataSet bkTarget = new DataSet();
                         bkTarget = ImportDataTable(bkTarget, myTable);
 
-                        DataTable dtSAMPLEORDER = bkTarget.Tables["TECHSAMPLE"];
+                        DataTable dtTECHSAMPLE = bkTarget.Tables["TECHSAMPLE"];
                         #region                 Tables数据组装
-                        foreach (DataRow dr in dtSAMPLEORDER.Rows)
+                        foreach (DataRow dr in dtTECHSAMPLE.Rows)
                         {
                             // Only the supplier name is filled here; there are no spare parts,
                             // because YARN is empty.
