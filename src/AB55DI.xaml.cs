@@ -150,13 +150,13 @@ namespace WPFExcelReport
         private void btnQuery1_Click(object sender, RoutedEventArgs e)
         {
             string aufkrs = this.txtAUFKRS.Text.Trim();
-            string aufld = this.txtAUFLFD.Text.Trim();
+            string auflfd = this.txtAUFLFD.Text.Trim();
             string aufpos = this.txtAUFPOS.Text.Trim();
-            if (aufld.Trim().Length > 0)
+            if (auflfd.Trim().Length > 0)
             {
                 // This left-pads to six digits, so "42" becomes "000042". An empty field stays
                 // empty and is not padded to zeros.
-                aufld = m_Data.Right("000000" + aufld, 6);
+                auflfd = m_Data.Right("000000" + auflfd, 6);
             }
             if (aufpos.Trim().Length > 0)
             {
@@ -182,7 +182,7 @@ namespace WPFExcelReport
             // The row is never added to dt. It only carries the padded keys into the build call.
             DataRow drNew = dt.NewRow();
             drNew["KRS"] = aufkrs;
-            drNew["LFD"] = aufld;
+            drNew["LFD"] = auflfd;
             drNew["POS"] = aufpos;
 
             DataSet dsExport = new DataSet();
@@ -195,7 +195,7 @@ namespace WPFExcelReport
             //打印報表
             
             dicParamater["ABPAUFKRS"] = aufkrs;
-            dicParamater["ABPAUFLFD"] = aufld;
+            dicParamater["ABPAUFLFD"] = auflfd;
             dicParamater["ABPAUFPOS"] = aufpos;
             m_DataX = new AB55DIData(dicParamater);
             m_DataX.OracleDB = OracleDB;
@@ -217,11 +217,11 @@ namespace WPFExcelReport
         private void btnQuery2_Click(object sender, RoutedEventArgs e)
         {
             string aufkrs = this.txtAUFKRS.Text.Trim();
-            string aufld = this.txtAUFLFD.Text.Trim();
+            string auflfd = this.txtAUFLFD.Text.Trim();
             string aufpos = this.txtAUFPOS.Text.Trim();
-            if (aufld.Trim().Length > 0)
+            if (auflfd.Trim().Length > 0)
             {
-                aufld = m_Data.Right("000000" + aufld, 6);
+                auflfd = m_Data.Right("000000" + auflfd, 6);
             }
             if (aufpos.Trim().Length > 0)
             {
@@ -242,7 +242,7 @@ namespace WPFExcelReport
 
             DataRow drNew = dt.NewRow();
             drNew["KRS"] = aufkrs;
-            drNew["LFD"] = aufld;
+            drNew["LFD"] = auflfd;
             drNew["POS"] = aufpos;
 
             DataSet dsExport = new DataSet();
@@ -253,7 +253,7 @@ namespace WPFExcelReport
             //打印報表
 
             dicParamater["ABPAUFKRS"] = aufkrs;
-            dicParamater["ABPAUFLFD"] = aufld;
+            dicParamater["ABPAUFLFD"] = auflfd;
             dicParamater["ABPAUFPOS"] = aufpos;
             m_DataX = new AB55DIData(dicParamater);
             m_DataX.OracleDB = OracleDB;

@@ -103,7 +103,7 @@ namespace WPFExcelReport.Tests
         }
 
         // btnQuery1_Click and btnQuery2_Click: the typed keys padded, then the report named after them.
-        private ISheet TypedKeysReport(string aufld, string aufpos, bool sample, string company = "XYZ")
+        private ISheet TypedKeysReport(string auflfd, string aufpos, bool sample, string company = "XYZ")
         {
             DataTable dt = new DataTable("TableUI");
             dt.Columns.Add("KRS", typeof(String));
@@ -111,11 +111,11 @@ namespace WPFExcelReport.Tests
             dt.Columns.Add("POS", typeof(String));
             DataRow drNew = dt.NewRow();
             drNew["KRS"] = "V1";
-            drNew["LFD"] = aufld = m_Data.Right("000000" + aufld, 6);
+            drNew["LFD"] = auflfd = m_Data.Right("000000" + auflfd, 6);
             drNew["POS"] = aufpos = m_Data.Right("000" + aufpos, 3);
 
             DataSet dsExport = sample ? m_Data.BuildTECHSAMPLEData(new DataSet(), drNew) : m_Data.BuildSAMPLEORDERData(new DataSet(), drNew);
-            var dicParamater = Orders.Parameters(company, "V1", aufld, aufpos);
+            var dicParamater = Orders.Parameters(company, "V1", auflfd, aufpos);
             AB55DIReport exReport = new AB55DIReport(dicParamater);
             exReport.dsSource = dsExport;
             exReport.exAgent = Orders.Data(dicParamater).exAgent;
@@ -123,7 +123,7 @@ namespace WPFExcelReport.Tests
                 exReport.GetSAMPLEReport("EXCEL");
             else
                 exReport.GetWeavingReport("EXCEL");
-            return Orders.Report("V1" + aufld + aufpos + (sample ? "织造试纬单.xls" : "相关织造配纬单.xls"), "V1_" + aufld + "_" + aufpos);
+            return Orders.Report("V1" + auflfd + aufpos + (sample ? "织造试纬单.xls" : "相关织造配纬单.xls"), "V1_" + auflfd + "_" + aufpos);
         }
 
         private static string Row(ISheet sheet, string nn)
