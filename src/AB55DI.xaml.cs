@@ -123,8 +123,6 @@ namespace WPFExcelReport
             if (dwABPOS == null)
                 return;
             //打印報表
-            DataRow dw = dwABPOS.Table.Clone().Rows.Add();
-            dw.ItemArray = dwABPOS.ItemArray;
             DataSet dsExport = new DataSet();
             dsExport = m_Data.BuildAB55DIData(dsExport, dwABPOS);
 

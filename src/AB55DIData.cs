@@ -285,10 +285,10 @@ namespace WPFExcelReport
                     dsResult = Connect2Proxy(orlReadCommand);
                     if (dsResult.Tables.Count > 0)
                     {
-                        dsResult.Tables[0].TableName = "ABAUFM";
+                        dsResult.Tables[0].TableName = strTableName;
                         string WARPINGORDER="";
                         double WARPQTY = 0;
-                        foreach (DataRow dr in dsResult.Tables["ABAUFM"].Rows)
+                        foreach (DataRow dr in dsResult.Tables[strTableName].Rows)
                         {
                             // Joins every warping order with a trailing ";". For example, two
                             // orders give "A-1-1;A-1-2;". With no rows the field becomes "" and
@@ -350,7 +350,6 @@ namespace WPFExcelReport
             //坯布打印的语句
             public DataSet BuildAB55DIData(DataSet dsTarget, DataRow dwABPOS)
             {
-                string strTableName = "ABPOS";
                 try
                 {
                     dsTarget = GetABPOS(dsTarget, dwABPOS);
@@ -457,7 +456,6 @@ namespace WPFExcelReport
             //坯布打印的语句
             public DataSet BuildSAMPLEORDERData(DataSet dsTarget, DataRow dwABPOS)
             {
-                string strTableName = "SAMPLEORDER";
                 try
                 {
                     dsTarget = GetSAMPLEORDER(dsTarget, dwABPOS);
@@ -558,7 +556,6 @@ namespace WPFExcelReport
             //坯布打印的语句
             public DataSet BuildTECHSAMPLEData(DataSet dsTarget, DataRow dwABPOS)
             {
-                string strTableName = "TECHSAMPLE";
                 try
                 {
                     dsTarget = GetTECHSAMPLE(dsTarget, dwABPOS);

@@ -70,9 +70,6 @@ namespace WPFExcelReport
         {
             try
             {
-                Queue aQ = new Queue();
-                aQ.Clear();
-
                 string ORDERNO = "ORDERNO";       //各色纱订单號
                 string FACTORY = "FACTORY";       //廠區
                 string ARTICLE = "ARTICLE";      // 物料號碼
@@ -170,7 +167,6 @@ namespace WPFExcelReport
             var DSWABPOS = (from dwABPOS in dsSource.Tables["ABPOS"].AsEnumerable()
                        select dwABPOS);
 
-            Queue aQ = new Queue();
             string sTmp = "";
             string strFileName = "";
             string Sheetnew = "";
@@ -189,7 +185,6 @@ namespace WPFExcelReport
                     exAgent.Open(ExcelFile);
                     exAgent.Company = strCompany;
                     exAgent.strExcelFile = strExcelFile;
-                    bool IsNewFile = false;
 
                     // The output name joins the three order keys with no separator, so it is
                     // unique per order position only while the key parts keep fixed widths. The
@@ -245,7 +240,6 @@ namespace WPFExcelReport
         /// </summary>
         public void GetWeavingReport(string fileType)
         {
-            Queue aQ = new Queue();
             string sTmp = "";
 
             string strFileName = "";
@@ -263,7 +257,6 @@ namespace WPFExcelReport
                     exAgent.Open(ExcelFile);
                     exAgent.Company = strCompany;
                     exAgent.strExcelFile = strExcelFile;
-                    bool IsNewFile = false;
 
                     strFileName = @"C:\obvezo.w\Report\" + ABPAUFKRS + ABPAUFLFD + ABPAUFPOS + @"相关织造配纬单.xls";
 
@@ -311,7 +304,6 @@ namespace WPFExcelReport
         /// </summary>
         public void GetSAMPLEReport(string fileType)
         {
-            Queue aQ = new Queue();
             string sTmp = "";
 
             string strFileName = "";
@@ -329,7 +321,6 @@ namespace WPFExcelReport
                     exAgent.Open(ExcelFile);
                     exAgent.Company = strCompany;
                     exAgent.strExcelFile = strExcelFile;
-                    bool IsNewFile = false;
 
                     strFileName = @"C:\obvezo.w\Report\" + ABPAUFKRS + ABPAUFLFD + ABPAUFPOS + @"织造试纬单.xls";
 
